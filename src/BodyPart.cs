@@ -219,6 +219,46 @@ public class BodyPart {
 		return false;
 	}
 	
+	// The part as a rectangle read like the callers' ones: x, y at the top-left, height running down.
+	Rect getRectangle(){
+		Vector3 s = getStartPosition(0);
+		Vector3 e = getEndPosition(0);
+		float left = Mathf.Min(s.x, e.x) - 6.0f;
+		float top = Mathf.Max(s.y, e.y) + 6.0f;
+		return new Rect(left, top, Mathf.Max(s.x, e.x) + 6.0f - left, top - (Mathf.Min(s.y, e.y) - 6.0f));
+	}
+	
+	public bool collisionWithRectangle(Rect r, ref Vector2 hit){
+		Rect body = getRectangle();
+		if(!rectOverlap(body, r)){
+			return false;
+		}
+		float left = Mathf.Max(body.x, r.x);
+		float right = Mathf.Min(body.x + body.width, r.x + r.width);
+		float top = Mathf.Min(body.y, r.y);
+		float bottom = Mathf.Max(body.y - body.height, r.y - r.height);
+		hit = new Vector2((left + right) / 2.0f, (top + bottom) / 2.0f);
+		return true;
+	}
+	
+	public bool collisionWithCircle(Vector2 centre, float radius, ref Vector2 hit){
+		Vector2 s = getStartPosition(0);
+		Vector2 e = getEndPosition(0);
+		Vector2 axis = e - s;
+		float t = 0.0f;
+		if(axis.sqrMagnitude > 0){
+			t = Mathf.Clamp(((centre.x - s.x) * axis.x + (centre.y - s.y) * axis.y) / axis.sqrMagnitude, 0.0f, 1.0f);
+		}
+		Vector2 nearest = s + axis * t;
+		Vector2 toCentre = centre - nearest;
+		float dist = toCentre.magnitude;
+		if(dist >= radius + 6.0f){
+			return false;
+		}
+		hit = dist > 0 ? nearest + toCentre * (Mathf.Min(6.0f, dist) / dist) : nearest;
+		return true;
+	}
+	
 	bool valueInRange(float value, float min, float max){
 		return (value >= min) && (value <= max);
 	}

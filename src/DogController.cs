@@ -11,6 +11,7 @@ public class DogController : MonoBehaviour {
 		LEGS_RETRACTING,
 		HEAD_RETRACTING,
 		LANDING,
+		BODY_RETRACTING,
 	}
 	
 	public enum DIRECTION {

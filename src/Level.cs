@@ -12,6 +12,8 @@ using System.Xml;
 
 public class Level : MonoBehaviour {
 	
+	public const int LEVEL_TILE_SIZE = 20;
+	
 	public GameObject dogHouse;
 	public DogHousePad dogHousePad;
 
