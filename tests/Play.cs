@@ -1,0 +1,67 @@
+/*
+ * Test helper: a fresh run of the game in this process, as the start program runs it: its own
+ * PlayerPrefs file, the game's statics back to their first values, "Title" loaded, and commands
+ * run through Program.run; everything the game prints is kept in Log.
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+public class Play : IDisposable {
+	
+	static readonly TextWriter console = Console.Out;
+	public readonly StringWriter Log = new StringWriter();
+	public readonly string PrefsPath = Path.GetTempFileName();
+	
+	static Play(){
+		Scenes.register();
+	}
+	
+	/// <summary>Starts the game with these saved PlayerPrefs (key, value).</summary>
+	public Play(params (string key, object value)[] prefs){
+		File.WriteAllLines(PrefsPath, Array.ConvertAll(prefs, p => p.key + "\t" + p.value));
+		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", PrefsPath);
+		Host.Reset();
+		foreach(Type t in typeof(GameController).Assembly.GetTypes()){
+			if(t.TypeInitializer != null && !t.IsGenericTypeDefinition){
+				t.TypeInitializer.Invoke(null, null);
+			}
+		}
+		Console.SetOut(Log);
+		Host.LoadScene("Title");
+	}
+	
+	/// <summary>Runs commands, one a line, as the start program reads them.</summary>
+	public Play Run(string commands){
+		foreach(string line in commands.Split('\n')){
+			Program.run(line.Trim());
+		}
+		return this;
+	}
+	
+	/// <summary>Taps play and waits until the Game scene runs with the dog idle.</summary>
+	public Play StartGame(){
+		return Run("tap play\nwait 150");
+	}
+	
+	public GameController Game => GameController.instance;
+	public DogController Dog => GameController.instance.dog;
+	public string Text => Log.ToString();
+	
+	public int Count(string line){
+		int n = 0;
+		foreach(string l in Text.Split('\n')){
+			if(l.TrimEnd() == line) n++;
+		}
+		return n;
+	}
+	
+	public void Dispose(){
+		Console.SetOut(console);
+		File.Delete(PrefsPath);
+	}
+}
