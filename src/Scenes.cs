@@ -249,9 +249,10 @@ public static class Scenes {
 			named.Add(tile(name));
 		}
 		
-		// a pipe end is a mouth two tiles tall, facing left before it is turned
+		// a pipe end is a mouth two tiles tall, facing left before it is turned; only its back
+		// takes the dog in, so a body leaving it from the middle of the tile is clear of it
 		GameObject pipe = sprite("pipe1");
-		box(pipe, 20, 40, 10, -20);
+		box(pipe, 6, 40, 17, -20);
 		pipe.tag = "teleporter";
 		pipe.AddComponent<PipeEnd>();
 		named.Add(pipe);
