@@ -35,6 +35,22 @@ public class Play : IDisposable {
 		Host.LoadScene("Title");
 	}
 	
+	/// <summary>Plays on the shipped levels with those of tests/levels/SET put in their place.</summary>
+	public Play Levels(string set){
+		string folder = Path.Combine(Path.GetTempPath(), "resources-" + set);
+		string shipped = Path.Combine(AppContext.BaseDirectory, "Resources");
+		foreach(string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories)){
+			string copy = Path.Combine(folder, Path.GetRelativePath(shipped, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy, true);
+		}
+		foreach(string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "levels", set))){
+			File.Copy(file, Path.Combine(folder, "levels", Path.GetFileName(file)), true);
+		}
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES", folder);
+		return this;
+	}
+	
 	/// <summary>Runs commands, one a line, as the start program reads them.</summary>
 	public Play Run(string commands){
 		foreach(string line in commands.Split('\n')){
@@ -62,6 +78,7 @@ public class Play : IDisposable {
 	
 	public void Dispose(){
 		Console.SetOut(console);
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES", null);
 		File.Delete(PrefsPath);
 	}
 }
