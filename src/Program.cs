@@ -20,6 +20,7 @@ public static class Program {
 		Host.LoadScene("Title");
 		
 		paced = !Console.IsInputRedirected;
+		Host.waitForDownloads = !paced;
 		BlockingCollection<string> lines = new BlockingCollection<string>();
 		Thread reader = new Thread(() => {
 			string line;

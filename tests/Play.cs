@@ -32,6 +32,7 @@ public class Play : IDisposable {
 			}
 		}
 		Console.SetOut(Log);
+		Host.waitForDownloads = true;
 		Host.LoadScene("Title");
 	}
 	
@@ -76,9 +77,16 @@ public class Play : IDisposable {
 		return n;
 	}
 	
+	/// <summary>Set by a test that expects a script to throw; otherwise a logged exception fails it.</summary>
+	public bool ExpectExceptions;
+	
 	public void Dispose(){
 		Console.SetOut(console);
 		Environment.SetEnvironmentVariable("UNITY_RESOURCES", null);
+		Environment.SetEnvironmentVariable("UNITY_WWW_PROXY", null);
 		File.Delete(PrefsPath);
+		if(!ExpectExceptions && Text.Contains("[exception]")){
+			throw new Exception("the game logged an exception:\n" + Text.Substring(Text.IndexOf("[exception]")));
+		}
 	}
 }

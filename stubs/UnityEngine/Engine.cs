@@ -160,15 +160,25 @@ namespace UnityEngine
 			}
 			if (m == null) return;
 			try { m.Invoke(this, args); }
-			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+			catch (TargetInvocationException e) { LogException(e.InnerException); }
 		}
+
+		/// <summary>As in Unity, a script's exception is logged and the frame goes on.</summary>
+		internal static void LogException(Exception e) => Console.WriteLine("[exception] " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
 
 		internal void StepCoroutines()
 		{
 			foreach (IEnumerator r in coroutines.ToArray())
 			{
-				if (r.Current is WWW w && !w.isDone) continue;
-				if (!r.MoveNext()) coroutines.Remove(r);
+				if (r.Current is WWW w && !w.isDone)
+				{
+					if (!Host.waitForDownloads) continue;
+					w.Wait();
+				}
+				bool more;
+				try { more = r.MoveNext(); }
+				catch (Exception e) { LogException(e); more = false; }
+				if (!more) coroutines.Remove(r);
 			}
 		}
 
@@ -312,6 +322,9 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> pendingAwake = new List<MonoBehaviour>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static int buildingAsset, buildingScene;
+		/// <summary>When set, a coroutine waiting on a WWW holds the frame until the download ends,
+		/// so unpaced runs see the same frames every time.</summary>
+		public static bool waitForDownloads;
 		internal static string pendingScene;
 		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> nextKeys = new HashSet<KeyCode>();

@@ -140,22 +140,28 @@ namespace UnityEngine
 	/// <summary>A real HTTP GET on a background task, through the proxy in UNITY_WWW_PROXY when set.</summary>
 	public class WWW
 	{
-		static readonly HttpClient client = MakeClient();
+		static readonly Dictionary<string, HttpClient> clients = new Dictionary<string, HttpClient>();
 		byte[] bytes;
 		volatile bool done;
+		readonly Task task;
 		public string error { get; private set; }
 
-		static HttpClient MakeClient()
+		static HttpClient Client()
 		{
-			string proxy = Environment.GetEnvironmentVariable("UNITY_WWW_PROXY");
-			var handler = new HttpClientHandler { UseProxy = !string.IsNullOrEmpty(proxy) };
-			if (handler.UseProxy) handler.Proxy = new WebProxy(proxy);
-			return new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
+			string proxy = Environment.GetEnvironmentVariable("UNITY_WWW_PROXY") ?? "";
+			lock (clients)
+			{
+				if (clients.TryGetValue(proxy, out HttpClient c)) return c;
+				var handler = new HttpClientHandler { UseProxy = proxy != "" };
+				if (handler.UseProxy) handler.Proxy = new WebProxy(proxy);
+				return clients[proxy] = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
+			}
 		}
 
 		public WWW(string url)
 		{
-			Task.Run(async () =>
+			HttpClient client = Client();
+			task = Task.Run(async () =>
 			{
 				try
 				{
@@ -169,6 +175,7 @@ namespace UnityEngine
 		}
 
 		public bool isDone => done;
+		internal void Wait() => task.Wait();
 		public string text => bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes);
 		public Texture2D texture => new Texture2D(bytes ?? new byte[0]);
 	}
