@@ -280,7 +280,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float timeScale = 1;
-		public static float deltaTime => timeScale / 60f;
 	}
 
 	public static class Screen

@@ -54,7 +54,6 @@ namespace UnityEngine
 	public class Collision2D
 	{
 		public Collider2D collider;
-		public GameObject gameObject => collider?.gameObject;
 	}
 
 	public class Rigidbody2D : Component
