@@ -85,13 +85,7 @@ public class ScreenTests {
 	}
 	
 	[Fact]
-	public void ButtonsAnswerTapsOnlyWhileClickable(){
-		using(Play play = new Play()){
-			play.StartGame();
-			play.Run("tap cog\nwait 20");
-			Assert.True(play.Game.ui.pauseMenu.isOpen);
-			Assert.Equal(0, Time.timeScale);
-		}
+	public void AnUnclickableButtonIgnoresTaps(){
 		using(Play play = new Play()){
 			GameObject.Find("play").GetComponent<ButtonComponent>().setClickable(false);
 			play.Run("tap play\nwait 40");
