@@ -257,10 +257,11 @@ public static class Scenes {
 		pipe.AddComponent<PipeEnd>();
 		named.Add(pipe);
 		
-		named.Add(tile("doghouse_pad", "doghouse"));
-		named[named.Count - 1].GetComponent<BoxCollider2D>().size = new Vector2(30, 20);
-		named[named.Count - 1].GetComponent<BoxCollider2D>().offset = new Vector2(15, -10);
-		DogHousePad pad = named[named.Count - 1].AddComponent<DogHousePad>();
+		GameObject padObj = sprite("doghouse_pad");
+		box(padObj, 30, 20, 15, -10);
+		padObj.tag = "doghouse";
+		named.Add(padObj);
+		DogHousePad pad = padObj.AddComponent<DogHousePad>();
 		pad.doghouseSrites = sprites("doghouse", 38);
 		pad.dogBasketSprites = sprites("dog_basket", 32);
 		pad.number = number("number", pad.transform, 15, 20);
