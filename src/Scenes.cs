@@ -432,7 +432,9 @@ public static class Scenes {
 		dog.deathSprites = sprites("death", 20);
 		dog.impactSprites = sprites("impact", 8);
 		dog.idleSprites = new Sprite[0];
-		dog.colliders = obj("colliders", dog.transform);
+		// the probes stand apart from the dog, which mirrors itself for a left stretch:
+		// collision() gives them their place and turn
+		dog.colliders = obj("colliders");
 		dog.colliderFront = obj("front", dog.colliders.transform, 0, 4).transform;
 		dog.colliderLeft = obj("left", dog.colliders.transform, -6, 0).transform;
 		dog.colliderRight = obj("right", dog.colliders.transform, 6, 0).transform;

@@ -114,6 +114,19 @@ public class GameplayTests {
 	}
 	
 	[Fact]
+	public void ALeftStretchEntersAPipeAndLeavesItsJoinedEndLeftward(){
+		using(Play play = new Play(("last cp", 9), ("cp9", 2))){
+			play.StartGame().Run("left\nwait 120");
+			Level level = GameController.getLevel(8);
+			Assert.True(level.pipes[1].isFull);
+			Assert.Equal(3, play.Dog.bodyParts.Count);
+			Assert.True(play.Dog.getHeadPosition().x < level.offset * 20 + level.pipes[0].getExitPosition().x - 40);
+			Assert.Contains("[sound] sfx/pipe_enter", play.Text);
+			Assert.DoesNotContain("[sound] sfx/no_shake", play.Text);
+		}
+	}
+	
+	[Fact]
 	public void TheButtonHoldsTheDoorOpenAndItClosesOnWhatIsUnderIt(){
 		using(Play play = at("door")){
 			Door door = GameController.getLevel(1).doors.Find(d => d.enabled);
