@@ -162,9 +162,9 @@ public static class Scenes {
 		
 		GameObject backObj = obj("background", cam.transform, 0, 0);
 		Background background = backObj.AddComponent<Background>();
-		background.img1 = sprite("img1", backObj.transform, 0, 0);
-		background.img2 = sprite("img2", backObj.transform, 320, 0);
-		background.img3 = sprite("img3", backObj.transform, 640, 0);
+		background.img1 = sprite("img1", backObj.transform, -320, 0);
+		background.img2 = sprite("img2", backObj.transform, 0, 0);
+		background.img3 = sprite("img3", backObj.transform, 320, 0);
 		
 		game.groundSprites = sprites("ground", 10);
 		game.backgroundSprites = sprites("back", 30);
@@ -216,7 +216,7 @@ public static class Scenes {
 		
 		GameObject lsObj = sprite("level select", root);
 		LevelSelect levelSelect = lsObj.AddComponent<LevelSelect>();
-		levelSelect.closeButton = button("close", lsObj.transform, 140, 90);
+		levelSelect.closeButton = button("close", lsObj.transform, 140, -90);
 		ButtonComponent entry = button("doghouse", lsObj.transform, 0, 0);
 		entry.gameObject.AddComponent<TextMesh>();
 		entry.gameObject.AddComponent<TextComponent>();

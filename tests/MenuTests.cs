@@ -30,8 +30,9 @@ public class MenuTests {
 			play.Run("wait 20");
 			Assert.True(play.Game.ui.levelSelect.gameObject.activeSelf);
 			Assert.Equal(0, Time.timeScale);
-			play.Run("tap close\nwait 2");
+			play.Run("tap close\nwait 30");
 			Assert.Equal(1, Time.timeScale);
+			Assert.False(play.Game.ui.pauseMenu.gameObject.activeSelf);
 			
 			for(int i = 0; i < 3; i++){
 				Assert.DoesNotContain("displayInterstitial", play.Text);
