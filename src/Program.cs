@@ -1,11 +1,13 @@
 /*
  * The start: loads "Title" and runs frames, reading one command a line from standard input:
- * right, left, up, down, escape (that key for one frame), tap NAME, wait N, status, quit.
+ * right, left, up, down, escape (that key for one frame), tap NAME, swipe right|left|up|down,
+ * wait N, status, quit.
  * Frames are paced at 60 a second when standard input is a terminal, unpaced when it is not.
  */
 using UnityEngine;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 
@@ -14,6 +16,8 @@ public static class Program {
 	static bool paced;
 	static Stopwatch clock = Stopwatch.StartNew();
 	static long frames;
+	static readonly Dictionary<string, Vector2> ways = new Dictionary<string, Vector2>{
+		{"right", new Vector2(1, 0)}, {"left", new Vector2(-1, 0)}, {"up", new Vector2(0, 1)}, {"down", new Vector2(0, -1)}};
 	
 	public static void Main(){
 		Scenes.register();
@@ -92,6 +96,21 @@ public static class Program {
 			Host.MouseDown(screen);
 			frame();
 			Host.MouseUp(screen);
+			frame();
+			break;
+		case "swipe":
+			// a finger down in the middle of the screen, moved 60 pixels that way over 4 frames and
+			// lifted: fed for this frame and the next five, as a key is for one
+			if(words.Length < 2 || !ways.TryGetValue(words[1], out Vector2 way)){
+				Console.WriteLine("swipe right, left, up or down");
+				break;
+			}
+			Vector2 centre = new Vector2(Screen.width / 2, Screen.height / 2);
+			Host.Touch(TouchPhase.Began, centre);
+			for(int i = 1; i <= 4; i++){
+				Host.Touch(TouchPhase.Moved, centre + way * 15 * i);
+			}
+			Host.Touch(TouchPhase.Ended, centre + way * 60);
 			frame();
 			break;
 		case "status": Console.WriteLine(status()); break;

@@ -140,6 +140,7 @@ public class ServerTests {
 			Assert.Equal(0, Time.timeScale);
 			play.Run("tap popup\nwait 30");
 			Assert.Contains("[url] http://www.games.example/first", play.Text);
+			Assert.Contains("[java] com.ralnozo.sillysausage.Main.getIsPackagedInstalled(com.games.first)", play.Text);
 			Assert.False(GameObject.Find("popup").renderer.enabled);
 			Assert.Equal(1, Time.timeScale);
 		}

@@ -44,6 +44,19 @@ public class StartTests {
 	}
 	
 	[Fact]
+	public void SwipesTakeTheDogWhereTheArrowsDo(){
+		Vector3[] heads = new Vector3[2];
+		string[] moves = {"right\nwait 40\ndown\nwait 90", "swipe right\nwait 40\nswipe down\nwait 90"};
+		for(int i = 0; i < 2; i++){
+			using(Play play = new Play()){
+				heads[i] = play.StartGame().Run(moves[i]).Dog.getHeadPosition();
+			}
+		}
+		Assert.Equal(heads[0].x, heads[1].x, 1);
+		Assert.Equal(heads[0].y, heads[1].y, 1);
+	}
+	
+	[Fact]
 	public void WalkingOnBuildsTheLevelAfterNextAndSwitchesOffTheOneThreeBehind(){
 		using(Play play = new Play(("last cp", 3), ("cp3", 2), ("cp5", 2), ("cp7", 2))){
 			play.StartGame();

@@ -291,7 +291,7 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static int targetFrameRate;
-		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static string loadedLevelName { get; internal set; } = "";
 		public static void LoadLevel(string name) => Host.pendingScene = name;
 		public static void OpenURL(string url) => Console.WriteLine("[url] " + url);
@@ -304,8 +304,8 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int b) => b == 0 && Host.mouseState == 1;
 		public static bool GetMouseButton(int b) => b == 0 && Host.mouseState == 1;
 		public static bool GetMouseButtonUp(int b) => b == 0 && Host.mouseState == 2;
-		public static int touchCount => 0;
-		public static Touch GetTouch(int i) => new Touch();
+		public static int touchCount => Host.touch.HasValue ? 1 : 0;
+		public static Touch GetTouch(int i) => Host.touch.GetValueOrDefault();
 	}
 
 	/// <summary>
@@ -330,6 +330,9 @@ namespace UnityEngine
 		internal static Vector3 mouse;
 		internal static int mouseState, nextMouseState;
 		static Vector3 nextMouse;
+		internal static Touch? touch;
+		static readonly Queue<Touch> touches = new Queue<Touch>();
+		static Vector2 lastTouch;
 
 		public static void RegisterScene(string name, Action build) => scenes[name] = build;
 		public static void DeclareLayer(string name, int index) => LayerMask.names[name] = index;
@@ -349,7 +352,7 @@ namespace UnityEngine
 			pendingScene = null;
 			Application.loadedLevelName = "";
 			Time.timeScale = 1;
-			keys.Clear(); nextKeys.Clear(); mouseState = nextMouseState = 0;
+			keys.Clear(); nextKeys.Clear(); mouseState = nextMouseState = 0; touch = null; touches.Clear();
 			PlayerPrefs.Reload();
 		}
 
@@ -368,6 +371,12 @@ namespace UnityEngine
 		public static void PressKey(KeyCode k) => nextKeys.Add(k);
 		public static void MouseDown(Vector3 screen) { nextMouse = screen; nextMouseState = 1; }
 		public static void MouseUp(Vector3 screen) { nextMouse = screen; nextMouseState = 2; }
+		/// <summary>One finger for a coming frame, one a frame in the order fed; deltaPosition is its move since the one before.</summary>
+		public static void Touch(TouchPhase phase, Vector2 screen)
+		{
+			touches.Enqueue(new Touch { phase = phase, position = screen, deltaPosition = phase == TouchPhase.Began ? Vector2.zero : screen - lastTouch });
+			lastTouch = screen;
+		}
 
 		internal static void Register(Component c)
 		{
@@ -413,6 +422,7 @@ namespace UnityEngine
 		{
 			keys.Clear(); keys.UnionWith(nextKeys); nextKeys.Clear();
 			mouse = nextMouse; mouseState = nextMouseState; nextMouseState = 0;
+			touch = touches.Count > 0 ? touches.Dequeue() : (Touch?)null;
 			Each(null);
 			if (Time.timeScale > 0)
 			{

@@ -118,7 +118,7 @@ namespace UnityEngine
 		public Vector2 position;
 		public Vector2 deltaPosition;
 	}
-	public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer }
+	public enum RuntimePlatform { Android, IPhonePlayer }
 	public enum FilterMode { Point, Bilinear, Trilinear }
 
 	[AttributeUsage(AttributeTargets.Field)]
