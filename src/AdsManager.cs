@@ -165,7 +165,7 @@ public class AdsManager : MonoBehaviour
 						// Process attributes
 						if(subNode.Attributes.GetNamedItem("delay") != null)
 						{
-							delayBeforeDisplayingAd	= float.Parse(subNode.Attributes.GetNamedItem("delay").Value);
+							delayBeforeDisplayingAd	= float.Parse(subNode.Attributes.GetNamedItem("delay").Value, System.Globalization.CultureInfo.InvariantCulture);
 						}
 					}
 					else if(subNode.Name == "enabled")

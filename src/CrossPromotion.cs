@@ -106,7 +106,7 @@ public class CrossPromotion : MonoBehaviour
         xmlDoc.LoadXml( data );
 		
 		XmlNodeList configNodeList = xmlDoc.GetElementsByTagName("crossPromotion");
-		XmlNode configNode = null;
+		XmlNode configNode = xmlDoc.CreateElement("crossPromotion");
 		
 		if(configNodeList.Count > 0)
 		{

@@ -14,7 +14,7 @@ public class UIDog : MonoBehaviour {
         transform.localPosition = new Vector3(0, transform.localPosition.y, transform.localPosition.z);
         torso.transform.localScale = new Vector3(GlobalSettings.screenWidthInPixels * 1f, torso.transform.localScale.y, torso.transform.localScale.z);
         face.transform.localPosition = new Vector3(GlobalSettings.screenWidthInPixels * 1f / 2f + 102.5f, face.transform.localPosition.y, face.transform.localPosition.z);
-        butt.transform.localPosition = new Vector3(-GlobalSettings.screenWidthInPixels * 1f / 2f - 102.5f, face.transform.localPosition.y, face.transform.localPosition.z);
+        butt.transform.localPosition = new Vector3(-GlobalSettings.screenWidthInPixels * 1f / 2f - 102.5f, butt.transform.localPosition.y, butt.transform.localPosition.z);
     }
     
     public void open() {

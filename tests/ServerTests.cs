@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -70,19 +71,27 @@ public class ServerTests {
 	[Fact]
 	public void InterstitialsFollowTheServedConfig(){
 		serve();
-		using(Play play = new Play(("last cp", 1), ("cp1", 2)).Levels("death")){
-			play.StartGame();
-			int[] ads = new int[4], loads = new int[4];
-			for(int i = 0; i < 4; i++){
-				die(play);
-				ads[i] = play.Count(ad);
-				loads[i] = play.Count(load);
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		// a device whose locale writes the config's 0.5 as 0,5
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try{
+			using(Play play = new Play(("last cp", 1), ("cp1", 2)).Levels("death")){
+				play.StartGame();
+				int[] ads = new int[4], loads = new int[4];
+				for(int i = 0; i < 4; i++){
+					die(play);
+					ads[i] = play.Count(ad);
+					loads[i] = play.Count(load);
+				}
+				Assert.Equal(new int[]{0, 1, 1, 2}, ads);
+				Assert.Equal(new int[]{1, 1, 2, 2}, loads);
+				// shown half a second after the end of the game, once the next game has loaded
+				string text = play.Text;
+				Assert.True(text.IndexOf(ad) > text.IndexOf("[scene] Game", text.IndexOf("[sound] sfx/blowup", text.IndexOf("[sound] sfx/blowup") + 1)));
 			}
-			Assert.Equal(new int[]{0, 1, 1, 2}, ads);
-			Assert.Equal(new int[]{1, 1, 2, 2}, loads);
-			// shown half a second after the end of the game, once the next game has loaded
-			string text = play.Text;
-			Assert.True(text.IndexOf(ad) > text.IndexOf("[scene] Game", text.IndexOf("[sound] sfx/blowup", text.IndexOf("[sound] sfx/blowup") + 1)));
+		}
+		finally{
+			CultureInfo.CurrentCulture = culture;
 		}
 	}
 	
