@@ -311,7 +311,7 @@ public class GameController : MonoBehaviour{
 		
 		XmlNode levelInfo = null;
 		if(levelsList.Count > 0){
-			levelInfo = (XmlNode)levelsList.Item(0);
+			levelInfo = levelsList.Item(0);
 		}
 		
 		GameObject level = new GameObject();
@@ -443,24 +443,24 @@ public class GameController : MonoBehaviour{
 			int rotation = tiles[i].rotation;
 			bool flipped =tiles[i].flipped;
 			if(type == "grab_tile1"){
-				GameObject tile = (GameObject)GameObject.Instantiate(instance.tile1_pref) as GameObject;
+				GameObject tile = GameObject.Instantiate(instance.tile1_pref) as GameObject;
 				tile.transform.parent = level.transform;
 				tile.transform.localPosition = new Vector3(xT * 20, yT * 20, 10);
 			}
 			if(type == "grab_tile2"){
-				GameObject tile = (GameObject)GameObject.Instantiate(instance.tile2_pref) as GameObject;
+				GameObject tile = GameObject.Instantiate(instance.tile2_pref) as GameObject;
 				tile.transform.parent = level.transform;
 				tile.transform.localPosition = new Vector3(xT * 20, yT * 20, 10);
 			}
 			if(type == "metal_tile"){
-				GameObject tile = (GameObject)GameObject.Instantiate(instance.tile_metal_pref) as GameObject;
+				GameObject tile = GameObject.Instantiate(instance.tile_metal_pref) as GameObject;
 				tile.transform.parent = level.transform;
 				tile.transform.localPosition = new Vector3(xT * 20, yT * 20, 10);
 				levelComponent.metalTiles.Add(tile);
 			}
 			if(type == "dicer_tile_mid1" 
 			   || type == "dicer_tile_mid2" || type == "dicer_tile_end" || type == "dicer_tile_corner"){
-				GameObject tile = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject tile = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				tile.transform.parent = level.transform;
 				tile.transform.localPosition = new Vector3(xT * 20, yT * 20, 10);
 				tile.transform.Rotate(new Vector3(0,0,rotation));
@@ -472,7 +472,7 @@ public class GameController : MonoBehaviour{
 				translate(tile, rotation, flipped);
 			}
 			if(type == "mine"){
-				GameObject mine = (GameObject)GameObject.Instantiate(instance.mine_pref) as GameObject;
+				GameObject mine = GameObject.Instantiate(instance.mine_pref) as GameObject;
 				mine.transform.parent = level.transform;
 				mine.transform.localPosition = new Vector3((xT * 20) + 10, ((yT * 20) - 10), 10);
 				levelComponent.mines.Add(mine);
@@ -480,12 +480,12 @@ public class GameController : MonoBehaviour{
 			if(type == "dog" 
 			   && buildIndex == GameController.currentLevelIndex 
 			   && !levelComponent.dogHousePad){
-				GameObject newDog = (GameObject)GameObject.Instantiate(instance.dog_pref) as GameObject;
+				GameObject newDog = GameObject.Instantiate(instance.dog_pref) as GameObject;
 				newDog.transform.position = new Vector3((xT * 20) + 10  + levelComponent.offset * 20, ((yT * 20) - 13), 10);
 				dog = newDog.GetComponent<DogController>();
 			}
 			if(type == "pipe1" || type == "pipe2" || type == "pipe3" || type == "pipe4"){
-				GameObject pipe = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject pipe = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				pipe.transform.parent = level.transform;
 				pipe.transform.localPosition = new Vector3(xT * 20, yT * 20, 10);
 				pipe.transform.Rotate(new Vector3(0,0,rotation));
@@ -498,7 +498,7 @@ public class GameController : MonoBehaviour{
 				}
 			}
 			if(type == "spinner"){
-				GameObject spinner = (GameObject)GameObject.Instantiate(instance.spinner_pref) as GameObject;
+				GameObject spinner = GameObject.Instantiate(instance.spinner_pref) as GameObject;
 				spinner.transform.parent = level.transform;
 				spinner.transform.localPosition = new Vector3((xT * 20), (yT * 20), 8);
 
@@ -507,7 +507,7 @@ public class GameController : MonoBehaviour{
 				levelComponent.pathEntities.Add(spinnerComp);
 			}
 			if(type == "dice_blade"){
-				GameObject blade = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject blade = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				blade.transform.parent = level.transform;
 				blade.transform.localPosition = new Vector3(xT * 20, yT * 20, 15);
 
@@ -518,7 +518,7 @@ public class GameController : MonoBehaviour{
 			if(type == "gem_small"){
 				int gemInitiallyCollected = PlayerPrefs.GetInt("L" + buildIndex + "X" + xT + "Y" + -yT);
 				if(gemInitiallyCollected == 0){
-					GameObject gem = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+					GameObject gem = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 					gem.transform.parent = level.transform;
 					gem.transform.localPosition = new Vector3(xT * 20, yT * 20, 15);
 
@@ -532,7 +532,7 @@ public class GameController : MonoBehaviour{
 			if(type == "gem"){
 				int gemInitiallyCollected = PlayerPrefs.GetInt("L" + buildIndex + "X" + xT + "Y" + -yT);
 				if(gemInitiallyCollected == 0){
-					GameObject gem = (GameObject)GameObject.Instantiate(instance.getPrefab("gem_small")) as GameObject;
+					GameObject gem = GameObject.Instantiate(instance.getPrefab("gem_small")) as GameObject;
 					gem.transform.parent = level.transform;
 					gem.transform.localPosition = new Vector3(xT * 20, yT * 20, 15);
 					
@@ -543,7 +543,7 @@ public class GameController : MonoBehaviour{
 				levelComponent.totalGemsInLevel += 5;
 			}
 			if(type == "crusher_top" || type == "crusher_bottom"){
-				GameObject crusher = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject crusher = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				crusher.transform.parent = level.transform;
 				crusher.transform.localPosition = new Vector3(xT * 20, yT * 20, 10);
 
@@ -558,7 +558,7 @@ public class GameController : MonoBehaviour{
 				levelComponent.crushers.Add(crusherComp);
 			}
 			if(type == "flame_box" || type == "flame_body" || type == "flame_tip"){
-				GameObject flame = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject flame = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				flame.transform.parent = level.transform;
 				flame.transform.localPosition = new Vector3(xT * 20, yT * 20, 10);
 				if(type == "flame_body" || type == "flame_tip"){
@@ -569,14 +569,14 @@ public class GameController : MonoBehaviour{
 				translate(flame, rotation, false);
 			}
 			if(type == "cloud"){
-				GameObject cloud = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject cloud = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				cloud.transform.parent = level.transform;
 				cloud.transform.localPosition = new Vector3(xT * 20, yT * 20, 10);
 
 				levelComponent.clouds.Add(cloud.GetComponent<CloudPlatform>());
 			}
 			if(type == "knife"){
-				GameObject knife = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject knife = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				knife.transform.parent = level.transform;
 				knife.transform.localPosition = new Vector3((xT * 20), (yT * 20), 10);
 
@@ -591,7 +591,7 @@ public class GameController : MonoBehaviour{
 				levelComponent.knives.Add(knifeComp);
 			}
 			if(type == "door_end" || type == "door_body" || type == "door_lock"){
-				GameObject door = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject door = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				door.transform.parent = level.transform;
 
 				if(type == "door_lock") {
@@ -621,7 +621,7 @@ public class GameController : MonoBehaviour{
 				translate(door, rotation, flipped);
 			}
 			if(type == "button"){
-				GameObject button = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject button = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				button.transform.parent = level.transform;
 				button.transform.localPosition = new Vector3((xT * 20), (yT * 20), 17);
 				
@@ -629,7 +629,7 @@ public class GameController : MonoBehaviour{
 				levelComponent.buttons.Add(buttonComp);
 			}
 			if(type == "hand" || type == "hand_fork"){
-				GameObject hand = (GameObject)GameObject.Instantiate(instance.getPrefab("hand")) as GameObject;
+				GameObject hand = GameObject.Instantiate(instance.getPrefab("hand")) as GameObject;
 				hand.transform.parent = level.transform;
 				hand.transform.localPosition = new Vector3((xT * 20), (yT * 20), 10);
 
@@ -644,7 +644,7 @@ public class GameController : MonoBehaviour{
 				translate(hand, rotation, false);
 			}
 			if(type == "red_switch" || type == "blue_switch"){
-				GameObject cSwitch = (GameObject)GameObject.Instantiate(instance.getPrefab("switch")) as GameObject;
+				GameObject cSwitch = GameObject.Instantiate(instance.getPrefab("switch")) as GameObject;
 				cSwitch.transform.parent = level.transform;
 				cSwitch.transform.localPosition = new Vector3((xT * 20), (yT * 20), 10);
 				
@@ -658,7 +658,7 @@ public class GameController : MonoBehaviour{
 				levelComponent.colourSwitches.Add(switchComp);
 			}
 			if(type == "red_tile" || type == "blue_tile"){
-				GameObject cTile = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject cTile = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				cTile.transform.parent = level.transform;
 				cTile.transform.localPosition = new Vector3((xT * 20), (yT * 20), 10);
 				
@@ -672,7 +672,7 @@ public class GameController : MonoBehaviour{
 				levelComponent.colourTiles.Add(tileComp);
 			}
 			if(type == "spikes"){
-				GameObject spikes = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject spikes = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				spikes.transform.parent = level.transform;
 				spikes.transform.localPosition = new Vector3((xT * 20), (yT * 20), 10);
 
@@ -680,7 +680,7 @@ public class GameController : MonoBehaviour{
 				translate(spikes, rotation, false);
 			}
 			if(type == "doghouse_pad"){
-				GameObject housePad = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject housePad = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				housePad.transform.parent = level.transform;
 				housePad.transform.localPosition = new Vector3((xT * 20), (yT * 20), 5);
 
@@ -707,7 +707,7 @@ public class GameController : MonoBehaviour{
 				if(buildIndex == currentLevelIndex){
 
 					if(!dog){
-						GameObject newDog = (GameObject)GameObject.Instantiate(instance.dog_pref) as GameObject;
+						GameObject newDog = GameObject.Instantiate(instance.dog_pref) as GameObject;
 						dog = newDog.GetComponent<DogController>();
 						if(levelComponent.dogBasket){
 							dog.transform.localPosition = new Vector3((xT * 20) + 15 + levelComponent.offset * 20, ((yT * 20) + 9 + 7), 10);
@@ -723,7 +723,7 @@ public class GameController : MonoBehaviour{
 				}
 			}
 			if(type == "doghouse"){
-				GameObject houseBig = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject houseBig = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				houseBig.transform.parent = level.transform;
 				houseBig.transform.localPosition = new Vector3((xT * 20), (yT * 20), 10);
 				levelComponent.dogHouse = houseBig;
@@ -732,20 +732,20 @@ public class GameController : MonoBehaviour{
 				translate(houseBig, rotation, false);
 			}
 			if(type == "doghouse_big"){
-				GameObject houseBig = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject houseBig = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				houseBig.transform.parent = level.transform;
 				houseBig.transform.localPosition = new Vector3((xT * 20), (yT * 20), 5);
 
 			}
 			if(type == "dog_basket"){
-				GameObject basket = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject basket = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				basket.transform.parent = level.transform;
 				basket.transform.localPosition = new Vector3((xT * 20), (yT * 20), 10);
 
 				levelComponent.dogBasket = basket;
 			}
 			if(type == "flip_tile"){
-				GameObject flipTile = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject flipTile = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				flipTile.transform.parent = level.transform;
 				flipTile.transform.localPosition = new Vector3((xT * 20), (yT * 20), 10);
 				
@@ -753,7 +753,7 @@ public class GameController : MonoBehaviour{
 				flipTileComp.assignType(false, false);
 			}
 			if(type == "flip_tile_arrow"){
-				GameObject flipTile = (GameObject)GameObject.Instantiate(instance.getPrefab("flip_tile")) as GameObject;
+				GameObject flipTile = GameObject.Instantiate(instance.getPrefab("flip_tile")) as GameObject;
 				flipTile.transform.parent = level.transform;
 				flipTile.transform.localPosition = new Vector3((xT * 20), (yT * 20), 10);
 				
@@ -768,7 +768,7 @@ public class GameController : MonoBehaviour{
 				translate(flipTile, rotation, flipped);
 			}
 			if(type == "speed_tile1" || type == "speed_tile2" || type == "speed_cloud1" || type == "speed_cloud2" || type == "speed_cloud3"){
-				GameObject speedTile = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject speedTile = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				speedTile.transform.parent = level.transform;
 				speedTile.transform.localPosition = new Vector3((xT * 20), (yT * 20), 30);
 
@@ -776,7 +776,7 @@ public class GameController : MonoBehaviour{
 				translate(speedTile, rotation, false);
 			}
 			if(type == "key"){
-				GameObject key = (GameObject)GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
+				GameObject key = GameObject.Instantiate(instance.getPrefab(type)) as GameObject;
 				key.transform.parent = level.transform;
 				key.transform.localPosition = new Vector3((xT * 20), (yT * 20), 10);
 
@@ -1048,17 +1048,17 @@ public class GameController : MonoBehaviour{
 		if(type == 1){//ground
 			sub = name.Remove(0, 6);
 			spriteArray = groundSprites;
-			tile = (GameObject)GameObject.Instantiate(tile2_pref) as GameObject;
+			tile = GameObject.Instantiate(tile2_pref) as GameObject;
 		}
 		if(type == 2){//background
 			sub = name.Remove(0, 4);
 			spriteArray = backgroundSprites;
-			tile = (GameObject)GameObject.Instantiate(backTile_pref) as GameObject;
+			tile = GameObject.Instantiate(backTile_pref) as GameObject;
 		}
 		if(type == 3){//girder
 			sub = name.Remove(0, 6);
 			spriteArray = girderSprites;
-			tile = (GameObject)GameObject.Instantiate(backTile_pref) as GameObject;
+			tile = GameObject.Instantiate(backTile_pref) as GameObject;
 		}
 		
 		int index = System.Int32.Parse(sub);

@@ -93,7 +93,7 @@ public class PopupController : MonoBehaviour {
 		sRenderer.sprite = Sprite.Create(popupAdTexture, new Rect(0,0,popupAdTexture.width,popupAdTexture.height), new Vector2(0.5f,0.5f),1);
 		transform.localScale = new Vector3(1,1,1);
 
-		BoxCollider2D col = gameObject.AddComponent<BoxCollider2D>() as BoxCollider2D;
+		BoxCollider2D col = gameObject.AddComponent<BoxCollider2D>();
 		col.size = new Vector2(sRenderer.sprite.bounds.size.x,sRenderer.sprite.bounds.size.y);
 
 		opacity = 0;
