@@ -692,7 +692,6 @@ public class DogController : MonoBehaviour {
 					Destroy(bodyParts[bodyParts.Count-1].layers[i].end);
 				}
 				
-				DIRECTION orientation = oppositeDirection(bodyParts[bodyParts.Count-1].direction);
 				bodyParts.RemoveAt(bodyParts.Count-1);
 				nCorners--;
 				
@@ -831,9 +830,6 @@ public class DogController : MonoBehaviour {
 		float	cut = 2.0f;
 		
 		shiftOffset = new Vector2(0.0f, 0.0f);
-		
-		// Determine tile position
-		Vector2	gridPos = GameController.getGridTilePosition(pos.x, pos.y);
 		
 		// Snap
 		Vector2	snapPos = GameController.getGridSnapPosition(pos.x, pos.y);

@@ -934,7 +934,6 @@ public class GameController : MonoBehaviour{
 		}
 		float ex = 0.15f;
 		float adjustmentX = (targetPos.x - Camera.main.transform.position.x) * ex;
-		Vector3 adjustment = new Vector3(adjustmentX, 0, 0);
 		Camera.main.transform.position = new Vector3(Camera.main.transform.position.x + adjustmentX, targetPos.y, Camera.main.transform.position.z);
 
 		if(screenShakeXValue > 0 || screenShakeYValue > 0){
@@ -992,8 +991,8 @@ public class GameController : MonoBehaviour{
 	}
 	
 	public static Vector2 getGridTilePosition(float xp, float yp){
-		float px = (int)((xp+0)/20);
-		float py = -(int)((yp+0)/20);
+		float px = (int)(xp/20);
+		float py = -(int)(yp/20);
 		return new Vector2(px,py);
 	}
 
