@@ -122,19 +122,19 @@ public class Gem : MonoBehaviour {
 
 			GameController.instance.ui.gemCount.setValue(GameController.instance.totalGems);
 
-			if(GameController.totalGemsCollected == 586)
+			if(GameController.totalGemsCollected == GameController.totalGemsInGame)
 			{
 				Debug.Log ("REPORT ACHIEVEMENT: ALL GEMS COLLECTED");
 				Achievements.report(Achievements.ACHIEVEMENTS.COLLECT_ALL_GEMS);
 			}
 
-			if(GameController.totalGemsCollected >= 0.5f*586)
+			if(GameController.totalGemsCollected >= 0.5f*GameController.totalGemsInGame)
 			{
 				Debug.Log ("REPORT ACHIEVEMENT: COLLECT_50_PERCENT_GEMS");
 				Achievements.report(Achievements.ACHIEVEMENTS.COLLECT_50_PERCENT_GEMS);
 			}
 
-			if(GameController.totalGemsCollected >= 0.80f*586)
+			if(GameController.totalGemsCollected >= 0.80f*GameController.totalGemsInGame)
 			{
 				Debug.Log ("REPORT ACHIEVEMENT: COLLECT_80_PERCENT_GEMS");
 				Achievements.report(Achievements.ACHIEVEMENTS.COLLECT_80_PERCENT_GEMS);
